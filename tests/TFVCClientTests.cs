@@ -19,12 +19,12 @@ public class TFVCClientTests
         TFServer server = new TFServer();
         server.Authenticate(url, "alice", "secret");
         vcs = server.GetVersionControlServer();
-        ws = Workspace("ws", dir);
+        ws = CreateWorkspace("ws", dir);
     }
 
     static string Temp() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
 
-    TFWorkspace Workspace(string name, string local)
+    TFWorkspace CreateWorkspace(string name, string local)
     {
         ((VersionControlServer)new TeamFoundationServer(url, null).GetService(typeof(VersionControlServer))).CreateWorkspace(name, "alice");
         TFWorkspace workspace = vcs.GetWorkspace(name, "alice");
@@ -56,7 +56,7 @@ public class TFVCClientTests
     [Fact]
     public void FindsWorkspaces()
     {
-        Workspace("ws2", Temp());
+        CreateWorkspace("ws2", Temp());
         Assert.Equal(2, vcs.QueryWorkspaces("alice").Count());
         Assert.Equal("ws2", vcs.QueryWorkspaces("alice").Get(1).Name());
         TFWorkspace byPath = vcs.GetWorkspaceByPath(Path.Combine(dir, "sub"));
@@ -119,7 +119,7 @@ public class TFVCClientTests
         ws.PendAdd(Write("b.txt", "b"));
         CheckInAll();
 
-        TFWorkspace second = Workspace("ws2", local);
+        TFWorkspace second = CreateWorkspace("ws2", local);
         string gotA = Path.Combine(local, "a.txt"), gotB = Path.Combine(local, "b.txt");
         Assert.True(second.Get());
         Assert.Equal("v2", File.ReadAllText(gotA));
