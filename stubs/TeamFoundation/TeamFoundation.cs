@@ -261,8 +261,9 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
         public void Get(GetRequest request, GetOptions options)
         {
             Dictionary<string, Item> items = request.Version.Items(server);
+            string root = ServerItem(request.Item);
             foreach (string serverItem in server.Changesets.SelectMany(c => c.Changes.Keys).Distinct())
-                if (LocalItem(serverItem) != null && serverItem.Covers(ServerItem(request.Item), request.Recursion))
+                if (LocalItem(serverItem) != null && serverItem.Covers(root, request.Recursion))
                     if (items.ContainsKey(serverItem))
                         Write(LocalItem(serverItem), items[serverItem].Content);
                     else if (File.Exists(LocalItem(serverItem)))
