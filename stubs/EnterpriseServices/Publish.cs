@@ -13,7 +13,7 @@ namespace System.EnterpriseServices.Internal
             Assembly assembly = Assembly.LoadFrom(AssemblyPath);
             foreach (Type type in ComClasses(assembly))
             {
-                string clsid = type.GUID.ToString("B").ToUpper(), progId = ProgId(type);
+                string clsid = Clsid(type), progId = ProgId(type);
                 using (RegistryKey key = Registry.ClassesRoot.CreateSubKey(progId))
                 {
                     key.SetValue("", type.FullName);
@@ -39,7 +39,7 @@ namespace System.EnterpriseServices.Internal
             foreach (Type type in ComClasses(Assembly.LoadFrom(AssemblyPath)))
             {
                 Registry.ClassesRoot.DeleteSubKeyTree(ProgId(type), false);
-                Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\" + type.GUID.ToString("B").ToUpper(), false);
+                Registry.ClassesRoot.DeleteSubKeyTree(@"CLSID\" + Clsid(type), false);
             }
         }
 
@@ -49,6 +49,8 @@ namespace System.EnterpriseServices.Internal
             return Array.FindAll(assembly.GetExportedTypes(), type => type.IsClass && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null
                 && (type.GetCustomAttribute<ComVisibleAttribute>() ?? assembly.GetCustomAttribute<ComVisibleAttribute>() ?? new ComVisibleAttribute(true)).Value);
         }
+
+        private static string Clsid(Type type) => type.GUID.ToString("B").ToUpper();
 
         private static string ProgId(Type type)
         {

@@ -286,8 +286,9 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
         public int PendAdd(string[] paths) => paths.Sum(PendAdd);
 
         public int PendAdd(string path, bool recursive) =>
-            (recursive && Directory.Exists(path) ? Directory.GetFiles(path, "*", SearchOption.AllDirectories) : new string[] { path }).Sum(file =>
-                GetServerItemForLocalItem(file) == null ? server.Fail(file + " is not mapped") : Pend(ChangeType.Add, GetServerItemForLocalItem(file)));
+            (recursive && Directory.Exists(path) ? Directory.GetFiles(path, "*", SearchOption.AllDirectories) : new string[] { path })
+                .Select(file => new { file, serverItem = GetServerItemForLocalItem(file) })
+                .Sum(f => f.serverItem == null ? server.Fail(f.file + " is not mapped") : Pend(ChangeType.Add, f.serverItem));
 
         public int PendEdit(string path) => PendExisting(ChangeType.Edit, path);
         public int PendEdit(string[] paths) => paths.Sum(PendEdit);
@@ -320,11 +321,15 @@ namespace Microsoft.TeamFoundation.VersionControl.Client
             return pending.Count(c => c.Branch == branch);
         }
 
-        public int Undo(string path) => pending.RemoveAll(c => c.ServerItem.Covers(ServerItem(path)));
+        private Predicate<PendingChange> At(string path, RecursionType recursion)
+        {
+            string serverItem = ServerItem(path);
+            return c => c.ServerItem.Covers(serverItem, recursion);
+        }
 
+        public int Undo(string path) => pending.RemoveAll(At(path, RecursionType.Full));
         public PendingChange[] GetPendingChanges() => pending.ToArray();
-
-        public PendingChange[] GetPendingChanges(string item, RecursionType recursion) => pending.Where(c => c.ServerItem.Covers(ServerItem(item), recursion)).ToArray();
+        public PendingChange[] GetPendingChanges(string item, RecursionType recursion) => pending.FindAll(At(item, recursion)).ToArray();
 
         public int CheckIn(PendingChange[] changes, string comment)
         {
