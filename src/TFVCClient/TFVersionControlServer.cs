@@ -70,12 +70,12 @@ namespace Interop.TFSVCClient
             VersionControlLabel label = new VersionControlLabel(versionControl, name, "", "", "");
             ItemSpec itemSpec = new ItemSpec(path, RecursionType.Full);
             LabelItemSpec[] items = new LabelItemSpec[]{new LabelItemSpec(itemSpec, VersionSpec.Latest, false)};
-            LabelResult[] labels = versionControl.CreateLabel( label, items, LabelChildOption.None );
+            versionControl.CreateLabel( label, items, LabelChildOption.None );
         }
 
         public void RemoveLabel(String scope, String name)
         {
-            LabelResult[] result = versionControl.DeleteLabel(name, scope);
+            versionControl.DeleteLabel(name, scope);
         }
     }
 }

@@ -6,7 +6,7 @@ namespace AssemblyRegTool {
         private static int RegisterAssembly(string path) {
             try {
                 new Publish().RegisterAssembly(path);
-            } catch(Exception e) {
+            } catch(Exception) {
                 return 98;
             }
             return 0;
